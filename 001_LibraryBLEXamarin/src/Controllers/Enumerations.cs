@@ -64,6 +64,7 @@ namespace Library_BLE_Xamarin.Controllers
         OFF,
         MANU,
         REG,
+        PPO,
     }
     /// <summary>
     /// pH Modes

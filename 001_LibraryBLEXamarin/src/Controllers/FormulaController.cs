@@ -141,6 +141,7 @@ namespace Library_BLE_Xamarin.Controllers
             {
                 case "01":  return ModesORP.MANU;
                 case "10":  return ModesORP.REG;
+                case "11":  return ModesORP.PPO;
                 default:    return ModesORP.OFF;
             }
         }

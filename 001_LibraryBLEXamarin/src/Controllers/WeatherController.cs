@@ -42,10 +42,9 @@ namespace Library_BLE_Xamarin.Controllers
                         weather.Icon = "ic_" + (string) weatherData["weather"][0]["icon"];
 
                         double wind_mps = (double) weatherData["wind"]["speed"];
-                        // The mph value is the raw speed rounded; km/h multiplies it by 1.609344,
-                        // so a speed of 5 gives "8 KmH / 5 MpH".
-                        double wind_mph = Math.Round(wind_mps, 1);
-                        double wind_kmh = Math.Round((wind_mps*1.609344), 1);
+                        // The service gives m/s: 5 m/s gives "18 KmH / 11.2 MpH".
+                        double wind_mph = Math.Round((wind_mps*2.23694), 1);
+                        double wind_kmh = Math.Round((wind_mps*3.6), 1);
                         weather.WindMpH = wind_mph.ToString();
                         weather.WindKmH = wind_kmh.ToString();
                         weather.Wind = wind_kmh + " KmH / " + wind_mph + " MpH";

@@ -6,12 +6,17 @@ using Xamarin.Forms;
 namespace Library_BLE_Xamarin.ViewModels.BLE
 {
     /// <summary>
-    /// These subclasses add nothing to the base class; the separate types only give each
-    /// characteristic slot its own type.
+    /// Characteristic1 decodes the ORP option; the next two subclasses add nothing to the base
+    /// class, their separate types only give each characteristic slot its own type.
     /// </summary>
     public class Characteristic1ViewModel : CharacteristicDetailViewModel
     {
-
+        public override void UpdateValues()
+        {
+            base.UpdateValues();
+            // The ORP option is bit 0 of the first byte.
+            ELB_ORP = MainController.Formula.Get_Bool_From_Bin_0isFalse(MainController.Formula.HexToBinary(CharacteristicValue?.Substring(0, 2)).Substring(7, 1));
+        }
     }
 
     public class Characteristic2ViewModel : CharacteristicDetailViewModel
@@ -30,6 +35,19 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
     /// </summary>
     public class Characteristic4ViewModel : CharacteristicDetailViewModel
     {
+        /// <summary>
+        /// The light's brightness level is byte 4 and its speed level byte 6, the slots that the
+        /// "c4" writes address; the icons follow them.
+        /// </summary>
+        public override void UpdateValues()
+        {
+            base.UpdateValues();
+            EL_LUM = (int)MainController.Formula.BinaryToInt(MainController.Formula.HexToBinary(CharacteristicValue?.Substring(12, 2)));
+            EL_SPD = (int)MainController.Formula.BinaryToInt(MainController.Formula.HexToBinary(CharacteristicValue?.Substring(18, 2)));
+            updateBrightnessLightIcon();
+            updateSpeedLightIcon();
+        }
+
         private string _brightnessLightIcon;
         private string _brightness1LightIcon;
         private string _brightness2LightIcon;

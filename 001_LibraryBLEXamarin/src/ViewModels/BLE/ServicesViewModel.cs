@@ -1,5 +1,6 @@
 using Library_BLE_Xamarin.Controllers;
 using Library_BLE_Xamarin.Models;
+using Library_BLE_Xamarin.ViewModels.Parts;
 using MvvmCross.Platform;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.EventArgs;

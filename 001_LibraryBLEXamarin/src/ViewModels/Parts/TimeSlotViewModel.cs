@@ -1,0 +1,6 @@
+namespace Library_BLE_Xamarin.ViewModels.Parts
+{
+    public class TimeSlotViewModel : BaseViewModel
+    {
+    }
+}
