@@ -16,7 +16,7 @@ namespace ObvoRia.Droid
 	/// Rotation and resize are handled in place instead of recreating the activity, so OnCreate is
 	/// not rerun and the Forms app and BLE state survive a turn of the screen.
 	/// </summary>
-	[Activity (Label = "ObvoRia.Droid", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+	[Activity (Label = "ObvoRia.Droid", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
 	public class MainActivity : Xamarin.Forms.Platform.Android.FormsAppCompatActivity
 	{
 		protected override void OnCreate (Bundle savedInstanceState)
