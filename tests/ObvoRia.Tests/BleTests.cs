@@ -76,7 +76,7 @@ namespace ObvoRia.Tests
             App.Answer(null);
             await App.Scan();
 
-            Assert.Equal(2, Regex.Matches(App.Output(mark), @"\[confirm\] : No device found \(y = Search again, n = Use demo mode\)").Count);
+            Assert.Equal(2, Regex.Matches(App.Output(mark), @"\[confirm\] No device found \(y = Search again, n = Use demo mode\)").Count);
             Assert.Equal(2, Regex.Matches(App.Output(mark), @"\[ble\] scanning").Count);
             Assert.True(App.Devices.is_demo_mode && Ble.can_write);
             Assert.Equal("Demo mode", App.Page.Title);

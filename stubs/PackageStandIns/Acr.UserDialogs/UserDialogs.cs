@@ -48,7 +48,7 @@ namespace Acr.UserDialogs
 
         public async Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null, CancellationToken? cancelToken = null)
         {
-            Console.WriteLine("[confirm] " + title + ": " + message + " (y = " + okText + ", n = " + cancelText + ")");
+            Console.WriteLine("[confirm] " + (title == null ? "" : title + ": ") + message + " (y = " + okText + ", n = " + cancelText + ")");
             var answer = (await ReadAnswer(cancelToken))?.Trim();
             return answer != null && (answer == "y" || answer.Equals(okText, StringComparison.OrdinalIgnoreCase));
         }
