@@ -77,19 +77,19 @@ namespace Xamarin.Forms
 
     class PropertiesDeserializer : IDeserializer
     {
-        static string File => Environment.GetEnvironmentVariable("FORMS_PROPERTIES_FILE") ?? "PropertyStore.json";
+        static string PropertiesFile => Environment.GetEnvironmentVariable("FORMS_PROPERTIES_FILE") ?? "PropertyStore.json";
 
         public Task<IDictionary<string, object>> DeserializePropertiesAsync()
         {
-            IDictionary<string, object> properties = System.IO.File.Exists(File)
-                ? JsonConvert.DeserializeObject<Dictionary<string, object>>(System.IO.File.ReadAllText(File))
+            IDictionary<string, object> properties = File.Exists(PropertiesFile)
+                ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(PropertiesFile))
                 : new Dictionary<string, object>();
             return Task.FromResult(properties);
         }
 
         public Task SerializePropertiesAsync(IDictionary<string, object> properties)
         {
-            System.IO.File.WriteAllText(File, JsonConvert.SerializeObject(properties));
+            File.WriteAllText(PropertiesFile, JsonConvert.SerializeObject(properties));
             return Task.CompletedTask;
         }
     }
