@@ -200,6 +200,8 @@ namespace Android.OS
     public class Looper
     {
         readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        readonly SortedDictionary<(DateTime, long), Action> delayed = new SortedDictionary<(DateTime, long), Action>();
+        long posted;
         readonly Thread thread;
 
         public static Looper MainLooper { get; } = new Looper();
@@ -230,7 +232,23 @@ namespace Android.OS
 
         public void Post(Action action) => queue.Add(action);
 
-        public void PostDelayed(Action action, TimeSpan delay) => Task.Delay(delay).ContinueWith(t => Post(action));
+        // Delayed actions reach the queue in order of due time, ties in posting order, as on Android.
+        public void PostDelayed(Action action, TimeSpan delay)
+        {
+            var key = (DateTime.UtcNow + delay, Interlocked.Increment(ref posted));
+            lock (delayed)
+                delayed.Add(key, action);
+            Task.Delay(delay).ContinueWith(t =>
+            {
+                lock (delayed)
+                    while (delayed.Count > 0 && delayed.Keys.First().CompareTo(key) <= 0)
+                    {
+                        var first = delayed.First();
+                        delayed.Remove(first.Key);
+                        Post(first.Value);
+                    }
+            });
+        }
     }
 
     class LooperSynchronizationContext : SynchronizationContext
