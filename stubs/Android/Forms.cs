@@ -122,7 +122,7 @@ namespace Xamarin.Forms.Platform.Android
                 element.PropertyChanged += (sender, e) =>
                 {
                     if (e.PropertyName == Page.TitleProperty.PropertyName || e.PropertyName == Label.TextProperty.PropertyName)
-                        Console.WriteLine("[screen] " + ((sender as Page)?.Title ?? ((Label)sender).Text));
+                        Console.WriteLine("[screen] " + (sender is Page page ? page.Title : ((Label)sender).Text));
                 };
             foreach (var child in element.LogicalChildren)
                 Show(child);
