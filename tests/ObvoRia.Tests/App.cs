@@ -21,7 +21,7 @@ namespace ObvoRia.Tests
     /// <summary>
     /// The app, started once as the host starts it, with the sample controller advertised, a saved
     /// "sugar" theme, the weather server as proxy and a GPS position; the console is the dialogs'
-    /// input and the tests' view of what the app shows.
+    /// input and the tests' view of what the app shows, and of what would crash it.
     /// </summary>
     static class App
     {
@@ -48,6 +48,7 @@ namespace ObvoRia.Tests
             Environment.SetEnvironmentVariable("GPS_POSITION", Paris);
             Console.SetIn(input);
             Console.SetOut(output);
+            Console.SetError(output);
             await Launcher.Start(typeof(ObvoRia.Droid.MainActivity).Assembly);
             await WaitFor(() => MainController.BleController.has_scanned);
         }

@@ -96,6 +96,21 @@ namespace ObvoRia.Tests
                 on2.SelectedIndex = 3;
             });
             Assert.Equal(new[] { "{\"c4\":[4,2]}", "{\"c4\":[6,1]}", "{\"filtration\":[1,3]}", "{\"lights\":[255,10]}", "{\"aux\":[3,17]}" }, writes);
+
+            // Not bound yet, the time-span pickers write nothing, and nothing crashes.
+            var count = App.Written().Length;
+            var mark = App.Mark();
+            await App.OnMain(() =>
+            {
+                var unbound = new PickerTimeSpanWithHyphens();
+                var unbound2 = new PickerTimeSpanWithoutHyphens();
+                unbound.PickerOn = unbound.PickerOff = unbound;
+                unbound2.PickerOn = unbound2.PickerOff = unbound2;
+                unbound.SelectedIndex = unbound2.SelectedIndex = 1;
+            });
+            await App.OnMain(() => { });
+            Assert.DoesNotContain("uncaught exception", App.Output(mark));
+            Assert.Equal(count, App.Written().Length);
         }
 
         [Fact]

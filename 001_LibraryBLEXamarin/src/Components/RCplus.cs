@@ -36,9 +36,9 @@ namespace Library_BLE_Xamarin.Components
             };
 
             iconClickedEvent1.Tapped += async (object sender, EventArgs args) => {
-                // Unlike the other handlers this one does not use ?., so a null binding context
-                // throws.
-                await this.DeviceListVM.WriteToDeviceZALLAZO(this.mode_color, color);
+                // Nothing is written while the binding context is null.
+                if (this.DeviceListVM != null)
+                    await this.DeviceListVM.WriteToDeviceZALLAZO(this.mode_color, color);
             };
 
             icon.GestureRecognizers.Add(iconClickedEvent1);
@@ -53,7 +53,8 @@ namespace Library_BLE_Xamarin.Components
 
             iconClickedEvent1.Tapped += async (object sender, EventArgs args) => {
                 // "-1" is the value sent under mode_color for the power icon.
-                await DeviceListVM?.WriteToDeviceZALLAZO(this.mode_color, "-1");
+                if (DeviceListVM != null)
+                    await DeviceListVM.WriteToDeviceZALLAZO(this.mode_color, "-1");
             };
 
             icon.GestureRecognizers.Add(iconClickedEvent1);
@@ -68,7 +69,8 @@ namespace Library_BLE_Xamarin.Components
 
             iconClickedEvent1.Tapped += async (object sender, EventArgs args) => {
                 // Brightness is sent as "[4,val]" under c4, for example val 2 sends "[4,2]".
-                await DeviceListVM?.WriteToDeviceZALLAZO(this.m2b_conf4, "[4," + val + "]");
+                if (DeviceListVM != null)
+                    await DeviceListVM.WriteToDeviceZALLAZO(this.m2b_conf4, "[4," + val + "]");
             };
 
             icon.GestureRecognizers.Add(iconClickedEvent1);
@@ -84,7 +86,8 @@ namespace Library_BLE_Xamarin.Components
             iconClickedEvent1.Tapped += async (object sender, EventArgs args) =>
             {
                 // Speed is sent as "[6,val]" under c4.
-                await DeviceListVM?.WriteToDeviceZALLAZO(this.m2b_conf4, "[6," + val + "]");
+                if (DeviceListVM != null)
+                    await DeviceListVM.WriteToDeviceZALLAZO(this.m2b_conf4, "[6," + val + "]");
             };
 
             icon.GestureRecognizers.Add(iconClickedEvent1);

@@ -88,7 +88,8 @@ namespace Library_BLE_Xamarin.Components
             // open until a timer resets it.
             iconClickedEvent1.Tapped += async (object sender, EventArgs args) =>
             {
-                await DeviceListVM.WriteToDeviceZALLAZO(this.mode_color, color);
+                if (DeviceListVM != null)
+                    await DeviceListVM.WriteToDeviceZALLAZO(this.mode_color, color);
                 ResetBottomToolbar();
             };
 

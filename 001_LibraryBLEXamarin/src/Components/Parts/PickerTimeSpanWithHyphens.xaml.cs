@@ -21,20 +21,21 @@ namespace Library_BLE_Xamarin.Components.Parts
         {
             var picker = (Picker)sender;
 
-            // Writes only when both pickers are set and have a selection; index -1 means none.
-            if (PickerOn != null && PickerOff != null && PickerOn.SelectedIndex >= 0 && PickerOff.SelectedIndex >= 0)
+            // Writes only when bound and both pickers are set and have a selection; index -1 means
+            // none.
+            if (DeviceListVM != null && PickerOn != null && PickerOff != null && PickerOn.SelectedIndex >= 0 && PickerOff.SelectedIndex >= 0)
             {
                 // Index 48 is the 24 hours entry; the start is then sent as 255 instead of the
                 // index.
                 if (picker.SelectedIndex == 48) // 24 hours
                 {
                     // Example: sender index 48 with off index 10 sends "[255,10]".
-                    await DeviceListVM?.WriteToDeviceZALLAZO(Mode, "[" + 255 + "," + PickerOff.SelectedIndex + "]");
+                    await DeviceListVM.WriteToDeviceZALLAZO(Mode, "[" + 255 + "," + PickerOff.SelectedIndex + "]");
 
                 }
                 else
                 {
-                    await DeviceListVM?.WriteToDeviceZALLAZO(Mode, "[" + PickerOn.SelectedIndex + "," + PickerOff.SelectedIndex + "]");
+                    await DeviceListVM.WriteToDeviceZALLAZO(Mode, "[" + PickerOn.SelectedIndex + "," + PickerOff.SelectedIndex + "]");
                 }
             }
         }

@@ -17,11 +17,11 @@ namespace Library_BLE_Xamarin.Components.Parts
 
         protected override async void picker_selecteditem(object sender, EventArgs e)
         {
-            if (PickerOn != null && PickerOff != null && PickerOn.SelectedIndex >= 0 && PickerOff.SelectedIndex >= 0)
+            if (DeviceListVM != null && PickerOn != null && PickerOff != null && PickerOn.SelectedIndex >= 0 && PickerOff.SelectedIndex >= 0)
             {
-                // Sends indices as "[on,off]", for example "[3,17]"; nothing is sent until both
-                // pickers have a selection.
-                await DeviceListVM?.WriteToDeviceZALLAZO(Mode, "[" + PickerOn.SelectedIndex + "," + PickerOff.SelectedIndex + "]");
+                // Sends indices as "[on,off]", for example "[3,17]"; nothing is sent until the
+                // picker is bound and both pickers have a selection.
+                await DeviceListVM.WriteToDeviceZALLAZO(Mode, "[" + PickerOn.SelectedIndex + "," + PickerOff.SelectedIndex + "]");
             }
         }
     }
