@@ -55,22 +55,22 @@ namespace ObvoRia.Droid
       base.OnPause();
       if (!(bool)ConfigurationController.GetProperties("backgroundStayConnected", false))
       {
+        // Clearing the flag makes OnResume start a fresh scan, even one that comes before the
+        // devices were dropped.
+        MainController.BleController.has_scanned = false;
         // OnPause is async void, so Android does not wait here; the pause completes before the
         // disconnect does.
         await Library_BLE_Xamarin.Controllers.MainController.MainPage.bindingContext.DeviceListVM.DisconnectAllDevices();
-        // Clearing the flag makes OnResume start a fresh scan after the devices were dropped.
-        MainController.BleController.has_scanned = false;
       }   
     }
 
     protected override async void OnResume()
     {
       base.OnResume();
-      if (!MainController.BleController.has_scanned)
+      // Without a device list yet, the scan waits for the next resume.
+      if (!MainController.BleController.has_scanned && MainController.MainPage.bindingContext.DeviceListVM != null)
       {
-        // If DeviceListVM is null the awaited expression is null and throws
-        // NullReferenceException.
-        await MainController.MainPage.bindingContext.DeviceListVM?.TryStartScanning();
+        await MainController.MainPage.bindingContext.DeviceListVM.TryStartScanning();
         MainController.BleController.has_scanned = true;
       }
     }

@@ -139,6 +139,14 @@ namespace ObvoRia.Tests
             await App.OnMain(() => ConfigurationController.SetProperties("backgroundStayConnected", false));
             await Launcher.Pause();
             Assert.False(Ble.has_scanned);
+            // Resumed before the device list exists, the app scans at the next resume.
+            var devices = Ble.DeviceListVM;
+            mark = App.Mark();
+            await App.OnMain(() => Ble.DeviceListVM = null);
+            await Launcher.Resume();
+            await App.OnMain(() => Ble.DeviceListVM = devices);
+            Assert.False(Ble.has_scanned);
+            Assert.DoesNotContain("uncaught exception", App.Output(mark));
             await Launcher.Resume();
             await App.WaitFor(() => Ble.has_scanned);
             Assert.True(Ble.ConnectedDevice.IsConnected);
