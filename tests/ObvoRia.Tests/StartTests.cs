@@ -30,6 +30,11 @@ namespace ObvoRia.Tests
             var resources = Xamarin.Forms.Application.Current.Resources;
             Assert.Equal(Color.FromHex("C2486C"), resources["zallazoColorCell"]);
             Assert.IsType<Style>(resources["zallazoPickerStyle"]);
+
+            // A page torn down loses its binding context; the page and its parts let it go.
+            var context = page.BindingContext;
+            await App.OnMain(() => page.BindingContext = null);
+            await App.OnMain(() => page.BindingContext = context);
         }
     }
 }

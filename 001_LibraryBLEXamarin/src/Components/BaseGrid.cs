@@ -40,25 +40,33 @@ namespace Library_BLE_Xamarin.Components
         }
 
         /// <summary>
-        /// Handlers are added on every binding context change and never removed, so a second change
-        /// subscribes twice and updateLights runs twice per notification.
+        /// Each handler is removed before it is added, so a second change does not subscribe twice;
+        /// a context cleared, as when the page is torn down, subscribes nothing.
         /// </summary>
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
 
+            if (bindingContext == null)
+            {
+                return;
+            }
+
             // Characteristics that are null when the context is set are never subscribed, even if
             // they appear later.
             if (bindingContext.DeviceListVM.Characteristic1 != null)
             {
+                bindingContext.DeviceListVM.Characteristic1.PropertyChanged -= CharacteristicPropertyChanged;
                 bindingContext.DeviceListVM.Characteristic1.PropertyChanged += CharacteristicPropertyChanged;
             }
             if (bindingContext.DeviceListVM.Characteristic2 != null)
             {
+                bindingContext.DeviceListVM.Characteristic2.PropertyChanged -= CharacteristicPropertyChanged;
                 bindingContext.DeviceListVM.Characteristic2.PropertyChanged += CharacteristicPropertyChanged;
             }
             if (bindingContext.DeviceListVM.Characteristic4 != null)
             {
+                bindingContext.DeviceListVM.Characteristic4.PropertyChanged -= CharacteristicPropertyChanged;
                 bindingContext.DeviceListVM.Characteristic4.PropertyChanged += CharacteristicPropertyChanged;
             }
         }

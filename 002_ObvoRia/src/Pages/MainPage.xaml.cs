@@ -40,8 +40,8 @@ namespace ObvoRia.Pages
         {
             base.OnBindingContextChanged();
             // Location lookup starts once a binding context is set, since bindingContext is
-            // unusable before then.
-            bindingContext.Location.GetPosition();
+            // unusable before then (and when it is cleared).
+            bindingContext?.Location.GetPosition();
         }
     }
 }
