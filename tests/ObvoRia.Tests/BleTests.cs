@@ -40,6 +40,17 @@ namespace ObvoRia.Tests
             App.SetDevices(App.Controller(null, "00000000-0000-0000-0000-0000b1e00002"));
             await App.Scan();
             Assert.Equal("Brivitix Pool", App.Page.Title);
+
+            // A controller whose values can't be read while subscribing is dropped, and the user asked.
+            var unreadable = App.Controller("Brivitix", App.SampleId);
+            unreadable.SelectToken("services[0].characteristics[1]")["error"] = "Read failed";
+            App.SetDevices(unreadable);
+            var mark = App.Mark();
+            App.Answer("n");
+            await App.Scan();
+            Assert.Contains("[confirm] No device found", App.Output(mark));
+            Assert.Null(Ble.ConnectedDevice);
+            Assert.Empty(App.Adapter.ConnectedDevices);
         }
 
         [Fact]

@@ -1,7 +1,8 @@
 // Stand-in for Plugin.BLE's Bluetooth radio and the pool controllers around it (package and device
 // not here). Each scan reads the devices file named by the BLE_DEVICES_FILE setting: a JSON list of
 // devices, each with "name", "id", "rssi", an optional "error" that a connection attempt fails with,
-// and "services", each with "id" and "characteristics" ("id" and "value" in hex).
+// and "services", each with "id" and "characteristics" ("id", "value" in hex and an optional "error"
+// that a read fails with).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -88,7 +89,7 @@ namespace Plugin.BLE
             return JArray.Parse(File.ReadAllText(file)).Select(d => new BleDevice(
                 Guid.Parse((string)d["id"]), (string)d["name"], (int?)d["rssi"] ?? -70, (string)d["error"],
                 d["services"].Select(s => new BleService(Guid.Parse((string)s["id"]),
-                    s["characteristics"].Select(c => new BleCharacteristic(Guid.Parse((string)c["id"]), (string)c["value"])).ToList<ICharacteristic>()))
+                    s["characteristics"].Select(c => new BleCharacteristic(Guid.Parse((string)c["id"]), (string)c["value"], (string)c["error"])).ToList<ICharacteristic>()))
                 .ToList<IService>())).ToList();
         }
 
@@ -169,18 +170,20 @@ namespace Plugin.BLE
     {
         bool updating;
 
-        public BleCharacteristic(Guid id, string hex)
+        public BleCharacteristic(Guid id, string hex, string error = null)
         {
             Id = id;
+            Error = error;
             Value = Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(i * 2, 2), 16)).ToArray();
         }
 
         public event EventHandler<CharacteristicUpdatedEventArgs> ValueUpdated;
         public Guid Id { get; }
         public byte[] Value { get; private set; }
+        public string Error { get; }
         public List<byte[]> Written { get; } = new List<byte[]>();
 
-        public Task<byte[]> ReadAsync() => Task.FromResult(Value);
+        public Task<byte[]> ReadAsync() => Error != null ? Task.FromException<byte[]>(new InvalidOperationException(Error)) : Task.FromResult(Value);
 
         public Task<bool> WriteAsync(byte[] data)
         {

@@ -47,8 +47,8 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
         }
 
 		/// <summary>
-		/// Failures are only traced, so on error Characteristics keeps its previous value, which is
-		/// null before the first successful load.
+		/// Failures are traced and passed on to the caller; Characteristics then keeps its previous
+		/// value, which is null before the first successful load.
 		/// </summary>
 		public async System.Threading.Tasks.Task LoadCharacteristics (IService service)
 		{
@@ -59,6 +59,7 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
 			}
 			catch (Exception ex) {
                 Mvx.Trace("Error while loading characteristics: " + ex.Message);
+                throw;
             }
 		}
 	}

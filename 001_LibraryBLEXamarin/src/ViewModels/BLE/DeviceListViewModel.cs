@@ -255,7 +255,8 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
 
                 MainController.UserDialogs.HideLoading();
                 // Exactly one match connects automatically; if connecting fails, both that device
-                // and any others are disconnected so no half-open link remains.
+                // and any others are disconnected so no half-open link remains, and the device no
+                // longer counts as found.
                 if (DiscoveredDevices.Count == 1)
                 {
                     var deviceDetail = DiscoveredDevices[0];
@@ -263,6 +264,7 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
                     {
                         await DisconnectDevice(deviceDetail.Device);
                         await DisconnectAllDevices();
+                        zallazo_device_found = false;
                     }
                     else
                         zallazo_device_found = true;
@@ -343,7 +345,10 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
                     many_devices = false;
                 }
                 else
+                {
                     zallazo_device_found = false;
+                    await DisconnectAllDevices();
+                }
                 MainController.UserDialogs.HideLoading();
             }
             catch (Exception e)

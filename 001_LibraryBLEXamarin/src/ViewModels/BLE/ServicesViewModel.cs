@@ -44,8 +44,8 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
 
         /// <summary>
         /// Characteristics are matched by UUID text compared in lower case, so the configured
-        /// strings may use any case. Any exception silently ends the loop, so characteristics after
-        /// a failing one stay unbound.
+        /// strings may use any case. Any exception ends the loop and reaches the caller, which
+        /// then rejects the device.
         /// </summary>
         public async Task SubscribeCharacteristicsZALLAZO(IService service)
         {
@@ -93,7 +93,7 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
 
         /// <summary>
@@ -115,12 +115,12 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
 
         /// <summary>
         /// Revision strings are read once and not subscribed, so later changes on the device are
-        /// not seen. Errors are swallowed and leave the remaining slots unbound.
+        /// not seen. Errors reach the caller.
         /// </summary>
         public async Task SubscribeCharacteristicsDeviceInfo(IService service)
         {
@@ -149,7 +149,7 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
 
         /// <summary>
@@ -170,7 +170,7 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { throw; }
         }
 
         /// <summary>
