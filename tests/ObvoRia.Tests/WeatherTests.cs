@@ -58,10 +58,11 @@ namespace ObvoRia.Tests
             await App.Started;
             var statuses = new List<string>();
             var mark = App.Mark();
+            LocationController location = null;
             Environment.SetEnvironmentVariable("GPS_POSITION", null);
             await App.OnMain(async () =>
             {
-                var location = new LocationController();
+                location = new LocationController();
                 location.PropertyChanged += (sender, e) => statuses.Add(location.Status);
                 await location.GetPosition();
             });
@@ -69,6 +70,11 @@ namespace ObvoRia.Tests
 
             Assert.Equal("Geolocation is disabled", statuses.First());
             Assert.Contains("[android] start activity android.settings.LOCATION_SOURCE_SETTINGS", App.Output(mark));
+
+            // Turned on later, the position is followed and its weather loaded, as none was yet.
+            WeatherController.Refreshed = false;
+            await App.OnMain(() => location.GetPosition());
+            await App.WaitFor(() => location.Weather.IsWeatherOk);
         }
     }
 }

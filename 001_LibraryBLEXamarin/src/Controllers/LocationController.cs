@@ -49,7 +49,7 @@ namespace Library_BLE_Xamarin.Controllers
 
         /// <summary>
         /// Picks the geolocator for the current platform once, then subscribes to position updates
-        /// or asks the platform to turn location on.
+        /// or asks the platform to turn location on; GetPosition runs it again once location is on.
         /// </summary>
         private void Setup()
         {
@@ -69,12 +69,12 @@ namespace Library_BLE_Xamarin.Controllers
                     if (geolocator.IsGeolocationEnabled)
                     {
                         // Handlers are attached only when geolocation is enabled; if it is
-                        // disabled here, later calls do not subscribe again because the geolocator
-                        // is already set.
+                        // disabled here, a later call subscribes once it is turned on.
                         geolocator.PositionError  += OnListeningError;
                         geolocator.PositionChanged += OnPositionChanged;
                         // Listens with a 30000 ms minimum interval and a zero distance threshold.
                         geolocator.StartListening(30000, 0, true);   
+                        isListening = true;
                     }
                     else 
                     {
@@ -113,13 +113,14 @@ namespace Library_BLE_Xamarin.Controllers
         private readonly TaskScheduler scheduler = TaskScheduler.FromCurrentSynchronizationContext();
         private CancellationTokenSource cancelSource;
         private IGeolocator geolocator;
+        private bool isListening;
         /// <summary>
         /// Fills Latitude and Longitude from a single fix with a 10000 ms timeout; failures are
         /// reported through Status and IsLocationOk.
         /// </summary>
         public async Task GetPosition()
         {
-            if (geolocator == null)
+            if (geolocator == null || (!isListening && geolocator.IsGeolocationEnabled))
             {
                 Setup();
             }
