@@ -93,10 +93,11 @@ namespace ObvoRia.Tests
         }
 
         [Fact]
-        public void HexToAscii()
+        public void CodesToAscii()
         {
             var formula = new FormulaController();
             Assert.Equal("V0.2", formula.HexToAscii("56 30 2E 32"));
+            Assert.Equal("V0.2", formula.DecToAscii("86 48 46 50"));
             Assert.Equal("A", formula.HexToAscii("414"));
             Assert.Equal("", formula.HexToAscii(null));
         }

@@ -43,7 +43,8 @@ namespace Library_BLE_Xamarin.Controllers
                 return "";
             }
 
-            return System.Text.Encoding.UTF8.GetBytes(decString).ToString();
+            // Reads decimal codes separated by whitespace, so "86 48 46 50" gives "V0.2".
+            return new string(decString.Split(new char[0], StringSplitOptions.RemoveEmptyEntries).Select(code => Convert.ToChar(Int32.Parse(code))).ToArray());
         }
 
         public double BinaryToInt(string binarystring)
