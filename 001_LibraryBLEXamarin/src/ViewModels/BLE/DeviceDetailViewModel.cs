@@ -6,8 +6,8 @@ using Xamarin.Forms;
 namespace Library_BLE_Xamarin.ViewModels.BLE
 {
     /// <summary>
-    /// Wraps one IDevice for binding; every value except NameFromGAP is read live from the device,
-    /// so Update must be called to refresh the UI.
+    /// Wraps one IDevice for binding; every value except NameFromGAP, which notifies its own
+    /// changes, is read live from the device, so Update must be called to refresh the UI.
     /// </summary>
     public class DeviceDetailViewModel : BaseViewModel
     {
@@ -19,11 +19,12 @@ namespace Library_BLE_Xamarin.ViewModels.BLE
 
         public int Rssi => Device.Rssi;
         public string Name => Device.Name;
+        string _nameFromGAP;
         /// <summary>
         /// Starts as the advertised name and is settable, so a name read later from the device can
         /// replace it without touching Device.Name.
         /// </summary>
-        public string NameFromGAP { get; set; }
+        public string NameFromGAP { get => _nameFromGAP; set => SetProperty(ref _nameFromGAP, value); }
 
         public string State => Device.State.ToString();
 
