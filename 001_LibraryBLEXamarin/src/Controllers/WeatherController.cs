@@ -16,6 +16,9 @@ namespace Library_BLE_Xamarin.Controllers
     {
         public static bool Refreshed;
 
+        // One client for every request, so each refresh does not leave a connection behind.
+        static readonly HttpClient httpClient = new HttpClient();
+
         /// <summary>
         /// Never returns null: on failure IsWeatherOk stays false and Title holds the service
         /// message or an error text.
@@ -84,7 +87,7 @@ namespace Library_BLE_Xamarin.Controllers
                     weather.Title = "Weather response error";
                 }
             }
-			catch (Exception exception) { MvvmCross.Platform.Mvx.Trace(exception.Message, "Weather response error"); }
+			catch (Exception exception) { weather.Title = "Weather response error"; MvvmCross.Platform.Mvx.Trace(exception.Message, "Weather response error"); }
             return weather;
         }
 
@@ -96,7 +99,7 @@ namespace Library_BLE_Xamarin.Controllers
             JContainer data = null;
             try
             {
-                HttpResponseMessage response = await new HttpClient().GetAsync(queryString);
+                HttpResponseMessage response = await httpClient.GetAsync(queryString);
                 if (response != null)
                 {
                     string jsonString = response.Content.ReadAsStringAsync().Result;
