@@ -6,6 +6,9 @@ namespace Library_BLE_Xamarin.Components
 {
     public partial class RCplus_bottom_toolbar : RCplus
     {
+        // Timers still pending from the brightness and speed taps.
+        int callNumber;
+
         public RCplus_bottom_toolbar()
         {
             InitializeComponent();
@@ -36,10 +39,12 @@ namespace Library_BLE_Xamarin.Components
                 bottom_top_brightness.IsVisible = true;
                 bottom_top_light.IsVisible = false;
 
-                // Each tap starts its own timer that is never cancelled, so an earlier tap can
-                // close the row sooner than 5 seconds after a later one.
+                // Each tap starts its own timer; only the last one pending resets, so the row stays
+                // open 5 seconds after the latest tap.
+                callNumber++;
                 Device.StartTimer(TimeSpan.FromMilliseconds(5000), () => {
-                    ResetBottomToolbar();
+                    callNumber--;
+                    if (callNumber == 0) ResetBottomToolbar();
                     return false;
                 });
             };
@@ -59,8 +64,10 @@ namespace Library_BLE_Xamarin.Components
                 bottom_top_brightness.IsVisible = false;
                 bottom_top_light.IsVisible = true;
 
+                callNumber++;
                 Device.StartTimer(TimeSpan.FromMilliseconds(5000), () => {
-                    ResetBottomToolbar();
+                    callNumber--;
+                    if (callNumber == 0) ResetBottomToolbar();
                     return false;
                 });
             };
