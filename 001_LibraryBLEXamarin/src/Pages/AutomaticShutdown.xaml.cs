@@ -88,8 +88,8 @@ namespace Library_BLE_Xamarin.Pages
         // This method is called when the popup is fully displayed.
         protected override Task OnAppearingAnimationEnd()
         {
-            // Fades content toward opacity 1.5 over 250 ms.
-            return Content.FadeTo(1.5, 250);
+            // Fades content to half opacity over 250 ms.
+            return Content.FadeTo(0.5, 250);
         }
 
         // This method is called when the popup starts hiding.
