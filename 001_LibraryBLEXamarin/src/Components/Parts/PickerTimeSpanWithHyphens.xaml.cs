@@ -21,8 +21,8 @@ namespace Library_BLE_Xamarin.Components.Parts
         {
             var picker = (Picker)sender;
 
-            // Writes only when bound and both pickers are set and have a selection; index -1 means
-            // none.
+            // Writes only when bound and both pickers are set and have a selection; index -1
+            // means none.
             if (DeviceListVM != null && PickerOn != null && PickerOff != null && PickerOn.SelectedIndex >= 0 && PickerOff.SelectedIndex >= 0)
             {
                 // Index 48 is the 24 hours entry; the start is then sent as 255 instead of the
