@@ -31,7 +31,7 @@ namespace Library_BLE_Xamarin.Components
             };
 
             iconClickedEvent1.Tapped += (object sender, EventArgs args) => {
-                elementToHide.IsVisible = !elementToHide.IsVisible; ;
+                elementToHide.IsVisible = !elementToHide.IsVisible;
             };
 
             elementTapped.GestureRecognizers.Add(iconClickedEvent1);

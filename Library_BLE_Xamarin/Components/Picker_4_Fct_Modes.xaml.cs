@@ -1,6 +1,4 @@
 using Xamarin.Forms;
-
-using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Library_BLE_Xamarin.DependencyServices;
 using Library_BLE_Xamarin.ViewModels.BLE;
